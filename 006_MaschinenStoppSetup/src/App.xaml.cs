@@ -1,0 +1,6 @@
+namespace MaschinenStoppSetup
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

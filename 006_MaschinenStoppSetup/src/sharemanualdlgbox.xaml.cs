@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace MaschinenStoppSetup {
+  /// <summary>
+  /// Interaktionslogik für sharemanualdlgbox.xaml
+  /// </summary>
+  public partial class ShareManualDlgBox : Window {
+    /// <summary>
+    /// Shows only instructions for creating the share by hand.
+    /// </summary>
+    public ShareManualDlgBox() {
+      InitializeComponent();
+      Owner = Application.Current.MainWindow;
+    }
+  }
+}
