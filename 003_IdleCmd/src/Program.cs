@@ -56,7 +56,7 @@ namespace IdleCmd
             // Every path the program uses is built from the folder of this executable.
             ownpath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             owndir = "";
-            int pos1 = ownpath.LastIndexOf(@"\");
+            int pos1 = ownpath.LastIndexOf(Path.DirectorySeparatorChar);
             if (pos1 > -1)
             {
                 owndir = ownpath.Substring(0, pos1);
@@ -323,7 +323,7 @@ namespace IdleCmd
                                 }
                                 // Acknowledgement resets the idle count and removes the flag, so
                                 // the next trigger needs a full idletime of runs again.
-                                AlleDateienInVerzeichnisLoeschen(owndir + @"\Counter");
+                                AlleDateienInVerzeichnisLoeschen(owndir + @"\counter");
                                 DateiLoeschen(owndir + @"\Commands\Hibernate.flag");
                                 DateiLoeschen(owndir + @"\temp\StartedModeIdleSeconds.txt");
                                 if (loglevel > 2)
@@ -356,7 +356,7 @@ namespace IdleCmd
                         logg("Loesche hibernate.flag");
                     }
                     // Idle below the limit clears any flag left by an earlier trigger.
-                    DateiLoeschen(owndir + @"\Commands\hibernate.flag");
+                    DateiLoeschen(owndir + @"\Commands\Hibernate.flag");
                 }
             }
             catch (Exception e)

@@ -25,7 +25,7 @@ namespace MaschinenStoppWakeupService
             string exefile = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // owndir becomes the folder of the executable. wol.exe, the ini file and Wakeup.log
             // are all expected there.
-            int i = exefile.LastIndexOf("\\");
+            int i = exefile.LastIndexOf(Path.DirectorySeparatorChar);
             if (i > -1)
             {
                 owndir = exefile.Substring(0, i);
@@ -183,6 +183,7 @@ namespace MaschinenStoppWakeupService
                                 string IP = Hostname_zu_IP(pcname);
                                 string Broadcastadresse = Broadcastadresse_Ermitteln(IP, SubnetMask);
                                 logg("Broadcastadresse: " + Broadcastadresse);
+                                WakeUpMachine(MacAddress, Broadcastadresse);
                             }
                         } // Uhrzeit gültig
                         else
@@ -344,7 +345,7 @@ namespace MaschinenStoppWakeupService
         static string PcNameExtrahieren(string pfad)
         {
             string pcname = "";
-            int i = pfad.LastIndexOf("\\");
+            int i = pfad.LastIndexOf(Path.DirectorySeparatorChar);
             if (i > -1)
             {
                 pcname = pfad.Substring(i+1);

@@ -1064,7 +1064,7 @@ namespace MaschinenStoppUserGui
         private void WakeupSpeichern(string profilname, string show) {
 
             string datum    = "0";
-            string cfgfile  = "\\\\" + EffektivesProfil.Server + "\\" + MaschinenStoppShare + "\\WakeUp\\" + profilname + ".cfg";
+            string cfgfile  = MaschinenStoppShare + "\\Wakeup\\" + profilname + ".cfg";
 
             if (!PlausibilityCheck_Wakeup()) return;
 
