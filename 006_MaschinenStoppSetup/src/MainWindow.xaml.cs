@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
+using System.Windows.Interop;
 using System.ServiceProcess;
 using System.Diagnostics;
 using System.IO;
@@ -21,6 +22,8 @@ namespace MaschinenStoppSetup
         public MainWindow()
         {
             InitializeComponent();
+            // The window starts hidden: give it a handle, so that the start dialog can take it as Owner.
+            new WindowInteropHelper(this).EnsureHandle();
 
 
             // Read from the environment, so this is null if the variable is unset.

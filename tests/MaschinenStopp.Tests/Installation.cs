@@ -14,13 +14,19 @@ namespace MaschinenStopp.Tests
         public readonly string Ordner = Path.Combine(Path.GetTempPath(), "MaschinenStopp-" + Guid.NewGuid().ToString("N"));
         private readonly string exe;
 
+        private static readonly string testbin = AppContext.BaseDirectory;
+        private static string wurzel = testbin;
+
+        /// <summary>Der Ausgabeordner, in den der Build das Projekt gelegt hat.</summary>
+        public static string Bin(string projektordner)
+        {
+            while (!File.Exists(Path.Combine(wurzel, "MaschinenStopp.sln"))) wurzel = Path.GetDirectoryName(wurzel.TrimEnd('/'));
+            return Path.Combine(wurzel, projektordner, "bin", new DirectoryInfo(testbin).Parent.Name, "net48");
+        }
+
         public Installation(string projektordner, string exename, params string[] unterordner)
         {
-            string testbin = AppContext.BaseDirectory;
-            string wurzel = testbin;
-            while (!File.Exists(Path.Combine(wurzel, "MaschinenStopp.sln"))) wurzel = Path.GetDirectoryName(wurzel.TrimEnd('/'));
-            string konfiguration = new DirectoryInfo(testbin).Parent.Name;
-            string bin = Path.Combine(wurzel, projektordner, "bin", konfiguration, "net48");
+            string bin = Bin(projektordner);
             Directory.CreateDirectory(Ordner);
             foreach (string datei in new[] { exename, exename + ".config" })
                 File.Copy(Path.Combine(bin, datei), Path.Combine(Ordner, datei));
