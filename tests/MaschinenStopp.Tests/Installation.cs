@@ -15,14 +15,14 @@ namespace MaschinenStopp.Tests
         private readonly string exe;
 
         private static readonly string testbin = AppContext.BaseDirectory;
-        private static string wurzel = testbin;
+        private static readonly string wurzel = SlnOrdner(testbin);
+
+        private static string SlnOrdner(string ordner) =>
+            File.Exists(Path.Combine(ordner, "MaschinenStopp.sln")) ? ordner : SlnOrdner(Path.GetDirectoryName(ordner.TrimEnd('/')));
 
         /// <summary>Der Ausgabeordner, in den der Build das Projekt gelegt hat.</summary>
-        public static string Bin(string projektordner)
-        {
-            while (!File.Exists(Path.Combine(wurzel, "MaschinenStopp.sln"))) wurzel = Path.GetDirectoryName(wurzel.TrimEnd('/'));
-            return Path.Combine(wurzel, projektordner, "bin", new DirectoryInfo(testbin).Parent.Name, "net48");
-        }
+        public static string Bin(string projektordner) =>
+            Path.Combine(wurzel, projektordner, "bin", new DirectoryInfo(testbin).Parent.Name, "net48");
 
         public Installation(string projektordner, string exename, params string[] unterordner)
         {
