@@ -67,10 +67,6 @@ namespace IdleCmd
             if (args.Length > 0)
             {
                 argument1 = args[0];
-                if ((argument1 == "runfromgui") && (loglevel > 1))
-                {
-                    logg("ShutdownGui ist gestartet");
-                }
             }
             if (args.Length > 1)
             {
@@ -98,6 +94,10 @@ namespace IdleCmd
                 if (argument6.Trim() == "full") loglevel = 2;
                 if (argument6.Trim() == "debug") loglevel = 3;
             }
+            if ((argument1 == "runfromgui") && (loglevel > 1))
+            {
+                logg("ShutdownGui ist gestartet");
+            }
             if (loglevel > 2)
             {
                 // Loglevel 3 is set only from args[5], so all six indices exist whenever this
@@ -110,12 +110,14 @@ namespace IdleCmd
                     + "args[5](loglevel) = " + args[5]);
             }
 
-            // The file name is the culture-formatted time with blanks, dots and colons removed. It
-            // is unique per second, so two runs within one second overwrite the same counter file.
+            // The file name is the culture-formatted time with blanks, dots, colons and slashes
+            // removed. It is unique per second, so two runs within one second overwrite the same
+            // counter file.
             string datestring = DateTime.Now.ToString();
             datestring = datestring.Replace(" ", "");
             datestring = datestring.Replace(".", "");
             datestring = datestring.Replace(":", "");
+            datestring = datestring.Replace("/", "");
 
 
             if ((argument1 == "runfromservice") || (loglevel > 1))
@@ -257,6 +259,8 @@ namespace IdleCmd
                             int intDelaySeconds = delay * 60;
                             int intDelaySeconds2 = intDelaySeconds - 5;
                             int intDelaySeconds3 = intDelaySeconds - 6;
+                            // Stays false if msg.exe cannot be started: no message, no acknowledgement.
+                            bool msgGezeigt = false;
                             try
                             {
                                 nowtime = nowtime.AddSeconds(intDelaySeconds);
@@ -295,6 +299,7 @@ namespace IdleCmd
                                 // the user acknowledged.
                                 p2.WaitForExit();
                                 p2.Close();
+                                msgGezeigt = true;
                             }
                             catch (Exception e)
                             {
@@ -311,7 +316,7 @@ namespace IdleCmd
                             // msg.exe /W returns either on OK or when its timeout ends. A timeout
                             // returns after about 1795 s, which is above the 1794 threshold, so
                             // only an earlier return counts as acknowledged.
-                            if (intdiff.TotalSeconds < intDelaySeconds3)
+                            if (msgGezeigt && (intdiff.TotalSeconds < intDelaySeconds3))
                             {
                                 if (loglevel == 1) // kurztext
                                 {

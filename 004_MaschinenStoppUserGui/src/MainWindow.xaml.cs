@@ -294,7 +294,11 @@ namespace MaschinenStoppUserGui
               sr.Close();
 
           }
-          catch (Exception e) { }
+          catch (Exception e)
+          {
+              msg("Datei " + this.owndir + "\\Data" + "\\Effective.profile kann nicht gelesen werden: " + e.Message);
+              return;
+          }
 
 
           // **** exklusion, we want to know: overwriting?
@@ -334,11 +338,12 @@ namespace MaschinenStoppUserGui
           }
 
 
-          // int values from string for later use
-          EffektivesProfil.IdleTime           = int.Parse(wert);
-          EffektivesProfil.Delay              = int.Parse(wertrest);
+          // int values from string for later use; an empty or invalid value gives 0, for
+          // DirectHibernation -1 (off)
+          EffektivesProfil.IdleTime           = int.TryParse(wert, out z) ? z : 0;
+          EffektivesProfil.Delay              = int.TryParse(wertrest, out z) ? z : 0;
           EffektivesProfil.Action             = wert1;
-          EffektivesProfil.DirectHibernation  = int.Parse(wert2);
+          EffektivesProfil.DirectHibernation  = int.TryParse(wert2, out z) ? z : -1;
 
           for (int i = 0; i < 7; i++)
           {
@@ -786,6 +791,8 @@ namespace MaschinenStoppUserGui
              }
              catch (Exception ex)
              {
+                 msg("Ihre Daten konnten nicht gespeichert werden: " + ex.Message);
+                 return;
              }
 
            try
@@ -999,6 +1006,8 @@ namespace MaschinenStoppUserGui
             }
             catch (Exception ex)
             {
+                msg("Ihre Daten konnten nicht gespeichert werden: " + ex.Message);
+                return;
             }
 
 
@@ -1131,6 +1140,17 @@ namespace MaschinenStoppUserGui
           {
           }
 
+
+          // Die Haekchen zuerst loeschen, damit nur gesetzt bleibt, was die Datei jetzt enthaelt
+          this.CheckBoxAufweckenMo.IsChecked = false;
+          this.CheckBoxAufweckenDi.IsChecked = false;
+          this.CheckBoxAufweckenMi.IsChecked = false;
+          this.CheckBoxAufweckenDo.IsChecked = false;
+          this.CheckBoxAufweckenFr.IsChecked = false;
+          this.CheckBoxAufweckenSa.IsChecked = false;
+          this.CheckBoxAufweckenSo.IsChecked = false;
+          this.CheckBoxAufweckenFeiertage.IsChecked = false;
+          this.CheckBoxWakeupException.IsChecked = false;
 
           int pos;
           String letzternMo = "0";
@@ -1489,6 +1509,12 @@ namespace MaschinenStoppUserGui
                   msg("Ungültiger Wert bei 'Nicht aufwecken'.");
                    return false;
               }
+              // Tag gegen die Laenge des Monats pruefen, z.B. kein 31.04.
+              if (Int32.Parse(TextBoxNoWakeupTagAm.Text) > DateTime.DaysInMonth(Int32.Parse(TextBoxNoWakeupJahrAm.Text), Int32.Parse(TextBoxNoWakeupMonatAm.Text)))
+              {
+                  msg("Ungültiger Wert bei 'Nicht aufwecken'.");
+                  return false;
+              }
           }
 
 
@@ -1507,6 +1533,11 @@ namespace MaschinenStoppUserGui
                    return false;
               }
               if (CheckNumber(TextBoxNoWakeupJahrAb.Text, 2015, 2050, 4) == false)
+              {
+                  msg("Ungültiger Wert bei 'Nicht aufwecken'.");
+                  return false;
+              }
+              if (Int32.Parse(TextBoxNoWakeupTagAb.Text) > DateTime.DaysInMonth(Int32.Parse(TextBoxNoWakeupJahrAb.Text), Int32.Parse(TextBoxNoWakeupMonatAb.Text)))
               {
                   msg("Ungültiger Wert bei 'Nicht aufwecken'.");
                   return false;
@@ -1799,9 +1830,9 @@ namespace MaschinenStoppUserGui
                 minute = uhrzeit.Substring(i + 1);
 
 	            if(    isNumeric(stunde, NumberStyles.Integer) == true && isNumeric(minute, NumberStyles.Integer) == true
+                    &&   minute.Length == 2 && stunde.Length < 3
                     && (Int32.Parse(stunde) > - 1) && (Int32.Parse(stunde)  < 24)
-                    && (Int32.Parse(minute) > - 1) && (Int32.Parse(minute)  < 60)
-                    &&   minute.Length == 2 && stunde.Length < 3 )
+                    && (Int32.Parse(minute) > - 1) && (Int32.Parse(minute)  < 60) )
 	            {
                    return true;     // Bereich in Ordnung
 	            }

@@ -55,6 +55,7 @@ namespace MaschinenStoppUserGui
             }
             if (counter > max_counter)
             {
+                (sender as DispatcherTimer).Stop();
                 Close();
             }
         }

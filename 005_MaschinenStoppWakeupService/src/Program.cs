@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace MaschinenStoppWakeupService
 {
@@ -64,11 +65,12 @@ namespace MaschinenStoppWakeupService
             logg("-------------------");
             try
             {
-                // Any exception while reading or handling one .cfg file ends the whole loop, so
-                // the remaining files are not processed in this run.
+                // An exception while reading or handling one .cfg file is logged and ends only the
+                // handling of that file; the remaining files are still processed in this run.
                 foreach (var cfgfile in System.IO.Directory.GetFiles(PathToCfg, "*.cfg"))
                 {
-                
+                  try
+                  {
                     output_string = "";
 
                     // Every value must be reset per file, because GetValue keeps any non-empty old
@@ -196,7 +198,10 @@ namespace MaschinenStoppWakeupService
                         logg(output_string);
                     }
 
-
+                  } catch (Exception ex)
+                  {
+                      logg(pcname + ": Fehler in der .cfg-Datei - " + ex.Message);
+                  }
                 } // foreach
             } catch (Exception)
             {
@@ -317,13 +322,19 @@ namespace MaschinenStoppWakeupService
                     if (line.Length > 2)
                     {
                         // Dates are compared as short date strings of the current culture, so the
-                        // file must use a date format Convert.ToDateTime accepts. A line it cannot
-                        // parse throws into the catch, the rest of the file is skipped and the day
-                        // is reported as no holiday.
-                        feiertag = Convert.ToDateTime(line).ToShortDateString();
+                        // file must use a date format DateTime.TryParse accepts. A line it cannot
+                        // parse is logged and skipped, and the rest of the file is still read.
+                        DateTime tag;
+                        if (!DateTime.TryParse(line, out tag))
+                        {
+                            logg("Ungueltiges Datum in PublicHolidays.txt: " + line);
+                            continue;
+                        }
+                        feiertag = tag.ToShortDateString();
                         if (feiertag == now)
                         {
                             logg("Heute ist Feiertag lt. PublicHolidays.txt");
+                            feiertagsdatei.Close();
                             return true;
                         }
                     }
@@ -444,7 +455,8 @@ namespace MaschinenStoppWakeupService
             try
             {
                 IPHostEntry IPHost = Dns.GetHostEntry(Hostname);
-                wert = IPHost.AddressList[0].ToString();
+                // The broadcast address is computed from the first IPv4 address of the host.
+                wert = Array.Find(IPHost.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork).ToString();
             }
             catch (Exception ex)
             {
@@ -471,8 +483,9 @@ namespace MaschinenStoppWakeupService
                 p.Close();
                 logg("Befehl: " + owndir + "\\wol.exe " + mac + " " + broadcast);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logg("Fehler beim Start von " + owndir + "\\wol.exe: " + ex.Message);
             }
         } // WakeUpMachine
 
@@ -496,7 +509,9 @@ namespace MaschinenStoppWakeupService
         static void MaschinenStoppWakeupIniEinlesen()
         {
             ShareServer = WertAusDateiLesen(owndir + "\\MaschinenStoppWakeup.ini", "server");
-            SubnetMask = WertAusDateiLesen(owndir + "\\MaschinenStoppWakeup.ini", "subnetmask");
+            // Without a subnetmask entry the default mask stays.
+            string maske = WertAusDateiLesen(owndir + "\\MaschinenStoppWakeup.ini", "subnetmask");
+            if (maske != "") SubnetMask = maske;
             loglevel_string = WertAusDateiLesen(owndir + "\\MaschinenStoppWakeup.ini", "loglevel");
             // Any text other than "normal" or "full" leaves loglevel at its default of 1.
             if (loglevel_string.ToLower() == "normal") loglevel = 1;

@@ -41,22 +41,24 @@ namespace MaschinenStoppSetup
 
             try
             {
-                // Errors are swallowed here. An already existing directory is not an error for
-                // CreateDirectory.
+                // An error ends the setup with a message. An already existing directory is not an
+                // error for CreateDirectory.
                 Directory.CreateDirectory(wakeupverzeichnis);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("Das Verzeichnis " + wakeupverzeichnis + " konnte nicht angelegt werden: " + ex.Message);
+                return;
             }
 
 
             // The sources come from the setup's own directory, and existing copies in the target
-            // are overwritten.
-            DateiKopieren(owndir + "\\MaschinenStoppWakeup.exe", wakeupverzeichnis);
-            DateiKopieren(owndir + "\\MaschinenStoppWakeup.exe.config", wakeupverzeichnis);
-            DateiKopieren(owndir + "\\wol.exe", wakeupverzeichnis);
+            // are overwritten. A failed copy or ini file ends the setup before the task is created.
+            if (!DateiKopieren(owndir + "\\MaschinenStoppWakeup.exe", wakeupverzeichnis)) return;
+            if (!DateiKopieren(owndir + "\\MaschinenStoppWakeup.exe.config", wakeupverzeichnis)) return;
+            if (!DateiKopieren(owndir + "\\wol.exe", wakeupverzeichnis)) return;
 
-            TextdateiErzeugen(wakeupverzeichnis + "\\MaschinenStoppWakeup.ini", "Server=" + servername + " " + Environment.NewLine + "SubnetMask=" + subnetmask + " ");
+            if (!TextdateiErzeugen(wakeupverzeichnis + "\\MaschinenStoppWakeup.ini", "Server=" + servername + " " + Environment.NewLine + "SubnetMask=" + subnetmask + " ")) return;
 
             // The escaped quotes put the exe path in quotes inside /TR, so a directory with spaces
             // such as Program Files stays one path. Quotes typed into the box are stripped so they
@@ -134,24 +136,28 @@ namespace MaschinenStoppSetup
         }
 
         /// <summary>
-        /// Keeps the source file name in the target directory and overwrites an existing file. Any
-        /// error is swallowed.
+        /// Keeps the source file name in the target directory and overwrites an existing file. An
+        /// error is shown and gives false.
         /// </summary>
-        private void DateiKopieren(string quelle, string zielverzeichnis)
+        private bool DateiKopieren(string quelle, string zielverzeichnis)
         {
             try
             {
                 File.Copy(quelle, Path.Combine(zielverzeichnis, Path.GetFileName(quelle)), true);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(quelle + " konnte nicht nach " + zielverzeichnis + " kopiert werden: " + ex.Message);
+                return false;
             }
+            return true;
         }
 
         /// <summary>
-        /// Replaces the whole file, written in the system default code page. Errors are swallowed.
+        /// Replaces the whole file, written in the system default code page. An error is shown and
+        /// gives false.
         /// </summary>
-        private void TextdateiErzeugen(string name, string inhalt)
+        private bool TextdateiErzeugen(string name, string inhalt)
         {
             try
             {
@@ -160,9 +166,12 @@ namespace MaschinenStoppSetup
                 zieldatei.WriteLine(inhalt);
                 zieldatei.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(name + " konnte nicht geschrieben werden: " + ex.Message);
+                return false;
             }
+            return true;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace MaschinenStoppSetup {
    }
     /// <summary>
     /// done selects the step: 0 share, 1 Wakeup, 2 Hibernate, 3 Hibernate\Users and the summary.
-    /// After 3 the timer keeps ticking but no branch matches, so results stay unchanged.
+    /// Step 3 stops the timer, so results stay unchanged.
     /// </summary>
     private void dispatcherTimer_Tick(object sender, EventArgs e) {
       if (done == 0) {
@@ -88,6 +88,7 @@ namespace MaschinenStoppSetup {
           LabelStatus.Content = "Test beendet - es trat(en) " + anzahl_fehler + " Fehler auf";
           LabelStatus.Foreground = Brushes.Red;
         }
+        (sender as DispatcherTimer).Stop();
       }
 
       done++;

@@ -46,7 +46,7 @@ namespace MaschinenStoppSetup {
     }
     /// <summary>
     /// One step per tick: 0 task listed, 1 task ready, 2 program files present, 3 log present and
-    /// summary.
+    /// summary, after which the timer stops.
     /// </summary>
     private void dispatcherTimer_Tick(object sender, EventArgs e) {
       string compname = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
@@ -118,6 +118,7 @@ namespace MaschinenStoppSetup {
           LabelStatus.Content = "Test beendet - es trat(en) " + anzahl_fehler + " Fehler auf";
           LabelStatus.Foreground = Brushes.Red;
         }
+        (sender as DispatcherTimer).Stop();
       }
 
       done++;

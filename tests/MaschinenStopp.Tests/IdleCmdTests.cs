@@ -66,9 +66,13 @@ namespace MaschinenStopp.Tests
             return inst.Starten(display, benutzer, argumente);
         }
 
-        [Fact]
-        public void LeerlaufLaeufeSammelnZaehlerUndEingabeLoeschtSieSamtFlag()
+        [Theory]
+        [InlineData("de_DE.UTF-8")]
+        // Die Uhrzeit im Dateinamen enthaelt hier Schraegstriche: 12/14/2026 7:06:00 AM
+        [InlineData("en_US.UTF-8")]
+        public void LeerlaufLaeufeSammelnZaehlerUndEingabeLoeschtSieSamtFlag(string sprache)
         {
+            inst.Sprache = sprache;
             Lauf(desktops.Leerlauf, null, "runfromservice", "30", "30", "hibernate", "false", "normal");
             Lauf(desktops.Leerlauf, null, "runfromservice", "30", "30", "hibernate", "false", "normal");
             Assert.Equal(2, inst.Anzahl("counter"));
@@ -116,16 +120,20 @@ namespace MaschinenStopp.Tests
             Assert.False(File.Exists(inst.Pfad("temp/LastUser.txt")));
         }
 
-        [Fact]
-        public void AlsSystemNichtRechtzeitigBestaetigtBleibtDasFlag()
+        [Theory]
+        // Verzoegerung 0: msg.exe kehrt sofort zurueck, doch die Schwelle ist -6 s, also zu spaet.
+        [InlineData("0", true)]
+        // Ohne msg.exe (nicht auf jeder Windows-Edition) gibt es keine Nachricht, die bestaetigt waere.
+        [InlineData("2", false)]
+        public void AlsSystemNichtRechtzeitigBestaetigtBleibtDasFlag(string verzoegerung, bool msgExe)
         {
-            // Verzoegerung 0: msg.exe kehrt sofort zurueck, doch die Schwelle ist -6 s, also zu spaet.
+            if (!msgExe) File.Delete(inst.Pfad("msg.exe"));
             File.WriteAllText(inst.Pfad("counter/a.txt"), "70");
             File.WriteAllText(inst.Pfad("counter/b.txt"), "70");
 
-            string ausgabe = Lauf(desktops.Leerlauf, "system", "runfromservice", "3", "0", "hibernate", "false", "normal");
+            string ausgabe = Lauf(desktops.Leerlauf, "system", "runfromservice", "3", verzoegerung, "hibernate", "false", "normal");
 
-            Assert.Contains("in den Ruhezustand gefahren.", ausgabe);
+            Assert.Equal(msgExe, ausgabe.Contains("in den Ruhezustand gefahren."));
             Assert.Contains("Benutzer hat MSG-Nachricht NICHT bestaetigt", inst.Lesen("Log/MaschinenStopp.log"));
             Assert.True(File.Exists(inst.Pfad("Commands/Hibernate.flag")));
             Assert.False(File.Exists(inst.Pfad("Commands/CancelStartedMode.flag")));

@@ -13,6 +13,8 @@ namespace MaschinenStopp.Tests
     {
         public readonly string Ordner = Path.Combine(Path.GetTempPath(), "MaschinenStopp-" + Guid.NewGuid().ToString("N"));
         private readonly string exe;
+        /// <summary>Die Kultur des Programms (LANG).</summary>
+        public string Sprache = "de_DE.UTF-8";
 
         private static readonly string testbin = AppContext.BaseDirectory;
         private static readonly string wurzel = SlnOrdner(testbin);
@@ -47,7 +49,7 @@ namespace MaschinenStopp.Tests
         public string Starten(string display, string benutzer, params string[] argumente)
         {
             Ausfuehren("chmod", "-R", "777", Ordner);
-            var aufruf = new[] { "env", "DISPLAY=" + display, "MONO_IOMAP=all", "LANG=de_DE.UTF-8",
+            var aufruf = new[] { "env", "DISPLAY=" + display, "MONO_IOMAP=all", "LANG=" + Sprache,
                 "PATH=" + Ordner + ":" + Environment.GetEnvironmentVariable("PATH"), "mono", Pfad(exe) }.Concat(argumente);
             if (benutzer != null) aufruf = new[] { "runuser", "-u", benutzer, "--" }.Concat(aufruf);
             return Ausfuehren(aufruf.ToArray());

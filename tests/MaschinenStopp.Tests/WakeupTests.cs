@@ -67,14 +67,33 @@ namespace MaschinenStopp.Tests
             Assert.Equal(erwartet, paket);
         }
 
-        [Fact]
-        public void WecktInDerErstenMinuteNachDerWeckzeitUeberDieBroadcastadresse()
+        [Theory]
+        [InlineData("SubnetMask=255.0.0.0\r\n", "127.255.255.255")]
+        // Ohne SubnetMask in der ini gilt die Vorgabe 255.255.0.0
+        [InlineData("", "127.0.255.255")]
+        public void WecktInDerErstenMinuteNachDerWeckzeitUeberDieBroadcastadresse(string maske, string broadcast)
         {
+            File.WriteAllText(inst.Pfad("MaschinenStoppWakeup.ini"), "Server=localhost\r\n" + maske + "loglevel=full\r\n");
+
             string log = Wecken(Weckzeit(0, 50), "/1", "0", "<undefined>");
 
             Assert.Contains("localhost WIRD GEWECKT", log);
-            Assert.Contains("Broadcastadresse: 127.255.255.255", log);
-            Assert.Contains("wol.exe " + Mac + " 127.255.255.255", log);
+            Assert.Contains("Broadcastadresse: " + broadcast, log);
+            Assert.Contains("wol.exe " + Mac + " " + broadcast, log);
+            MagicPacketEmpfangen();
+        }
+
+        [Fact]
+        public void EineFehlerhafteCfgHaeltDieUebrigenNichtAuf()
+        {
+            // Mehrere, damit das Verzeichnis wenigstens eine vor localhost.cfg liefert
+            for (int i = 1; i <= 8; i++)
+                File.WriteAllText(Path.Combine(Freigabe, "pc" + i + ".cfg"), "MacAddress=" + Mac + "\r\nmon=xx:yy/1\r\ntue=xx:yy/1\r\nwed=xx:yy/1\r\nthu=xx:yy/1\r\nfri=xx:yy/1\r\nsat=xx:yy/1\r\nsun=xx:yy/1\r\n");
+
+            string log = Wecken(Weckzeit(0, 50), "/1", "0", "<undefined>");
+
+            Assert.Contains("pc1: Fehler in der .cfg-Datei", log);
+            Assert.Contains("localhost WIRD GEWECKT", log);
             MagicPacketEmpfangen();
         }
 

@@ -148,6 +148,7 @@ namespace MaschinenStoppUserGui
                     server = nosrvdlg.TextBoxAlternateServer.Text; 
                     MaschinenStoppShare = "\\\\" + server + "\\maschinenstopp$";
                     AlleProfileEinlesen (gl_profiltyp);
+                    AlleWakeupProfileAuflisten ();
                     
                     // ---------------------------------------
                     // Wenn Checkbox 'Als Standard' gewählt war
@@ -158,10 +159,10 @@ namespace MaschinenStoppUserGui
                             
                             // Jetzige MaschinenStopp.ini einlesen
                             // -----------------------------------
-                            StreamReader reader = new StreamReader (owndir + "\\MaschinenStopp.ini",Encoding.Default);
+                            using StreamReader reader = new StreamReader (owndir + "\\MaschinenStopp.ini",Encoding.Default);
                             // Written to a temp file first, and the ini is swapped only after the
                             // whole file has been written.
-                            StreamWriter writer = new StreamWriter (owndir + "\\MaschinenStopp.ini.temp");
+                            using StreamWriter writer = new StreamWriter (owndir + "\\MaschinenStopp.ini.temp");
                             while (reader.Peek()!=-1){
                                 buf = reader.ReadLine ();
                                 // Any line containing "server" and "=" is replaced, whatever key
@@ -174,7 +175,9 @@ namespace MaschinenStoppUserGui
                             File.Delete(owndir + "\\MaschinenStopp.ini");
                             File.Move(owndir + "\\MaschinenStopp.ini.temp",owndir + "\\MaschinenStopp.ini");
                         } 
-                        catch(Exception) {}
+                        catch(Exception ex) {
+                            msg("Der Server konnte nicht als Standard in " + owndir + "\\MaschinenStopp.ini gespeichert werden: " + ex.Message);
+                        }
                     }
 
                     // -------------------------------------
@@ -316,7 +319,7 @@ namespace MaschinenStoppUserGui
                             checksum1   = "";
 
                             try {
-                                StreamReader reader = new StreamReader (profiledir + "\\" + profile + ".profile",Encoding.Default);
+                                using StreamReader reader = new StreamReader (profiledir + "\\" + profile + ".profile",Encoding.Default);
 
                                 while (reader.Peek()!=-1){
                                     
@@ -826,7 +829,7 @@ namespace MaschinenStoppUserGui
             
             // Checkboxen "Aufwecken am Montag" etc. prüfen
             // --------------------------------------------
-            if(uhrzeit.Substring(uhrzeit.Length-1)=="1") {
+            if(uhrzeit.EndsWith("1")) {
                 if(tag == "mon") CheckBoxAufweckenMo.IsChecked = true;
                 if(tag == "tue") CheckBoxAufweckenDi.IsChecked = true;
                 if(tag == "wed") CheckBoxAufweckenMi.IsChecked = true;
@@ -1720,6 +1723,11 @@ namespace MaschinenStoppUserGui
                     msg ("Ungültiger Wert bei 'Nicht aufwecken'.");
                     return false;
                 }
+                // Den Tag gegen die Länge des Monats prüfen, z.B. kein 31.04.
+                if (int.Parse (TextBoxNoWakeupTagAm.Text) > DateTime.DaysInMonth (int.Parse (TextBoxNoWakeupJahrAm.Text), int.Parse (TextBoxNoWakeupMonatAm.Text))) {
+                    msg ("Ungültiger Wert bei 'Nicht aufwecken'.");
+                    return false;
+                }
             }
 
 
@@ -1739,6 +1747,10 @@ namespace MaschinenStoppUserGui
                     return false;
                 }
                 if (!CheckNumber (TextBoxNoWakeupJahrAb.Text, 2015, 2050, 4)) {
+                    msg ("Ungültiger Wert bei 'Nicht aufwecken'.");
+                    return false;
+                }
+                if (int.Parse (TextBoxNoWakeupTagAb.Text) > DateTime.DaysInMonth (int.Parse (TextBoxNoWakeupJahrAb.Text), int.Parse (TextBoxNoWakeupMonatAb.Text))) {
                     msg ("Ungültiger Wert bei 'Nicht aufwecken'.");
                     return false;
                 }
@@ -1943,8 +1955,9 @@ namespace MaschinenStoppUserGui
                     hour = uhrzeit.Substring (0, handle);
                     min = uhrzeit.Substring (handle + 1);
                     // The hour may have one or two digits (0–23), the minutes exactly two (00–59).
-                    // "7:30" passes, "07:3" fails. Empty input counts as valid.
-                    if (isNumeric (hour, NumberStyles.Integer) && isNumeric (min, NumberStyles.Integer) && int.Parse (hour) > -1 && int.Parse (hour) < 24 && int.Parse (min) > -1 && int.Parse (min) < 60 && min.Length == 2 && hour.Length < 3) return true;  
+                    // "7:30" passes, "07:3" fails. Empty input counts as valid. The lengths are
+                    // checked before int.Parse, so a long digit string cannot overflow it.
+                    if (isNumeric (hour, NumberStyles.Integer) && isNumeric (min, NumberStyles.Integer) && min.Length == 2 && hour.Length < 3 && int.Parse (hour) > -1 && int.Parse (hour) < 24 && int.Parse (min) > -1 && int.Parse (min) < 60) return true;  
                 }
             }
             return false;

@@ -132,7 +132,7 @@ namespace MaschinenStoppUserGui
             string zeile = "";
             string text = "";
             try {
-                StreamReader reader = new StreamReader(datei, Encoding.Default);
+                using StreamReader reader = new StreamReader(datei, Encoding.Default);
                 while (reader.Peek() != -1) { // solange bis dateiende erreicht
                     zeile = reader.ReadLine();
                     // Lines are joined without a separator; a read error returns whatever was

@@ -42,9 +42,9 @@ namespace MaschinenStoppUserGui
         {
             counter++;
             // The bar reaches 100 at counter 10 for slow (10*10) or counter 5 for fast (5*20); the
-            // close happens one tick later, so 100 stays visible briefly.
+            // close happens one tick later, so 100 stays visible briefly, and stops the timer.
             ProgressBarSave.Value = counter * multiplikator;
-            if (counter > max_counter) { this.Close(); }
+            if (counter > max_counter) { (sender as DispatcherTimer).Stop(); this.Close(); }
         }
 
     }
