@@ -13,9 +13,9 @@ namespace MaschinenStopp.Tests
     {
         [Theory]
         // "Aufweck-Server einrichten" kopiert diese drei aus dem eigenen Ordner in den Aufweck-Ordner
-        [InlineData("006_MaschinenStoppSetup", "MaschinenStoppWakeup.exe", "MaschinenStoppWakeup.exe.config", "wol.exe")]
-        [InlineData("002_MaschinenStoppUserGui", "wol.exe", "temp", "Exclusion")]
-        [InlineData("004_MaschinenStoppUserGui", "data", "temp", "Commands", "Exclusion", "Log")]
+        [InlineData("MaschinenStoppSetup", "MaschinenStoppWakeup.exe", "MaschinenStoppWakeup.exe.config", "wol.exe")]
+        [InlineData("MaschinenStoppAdminGui", "wol.exe", "temp", "Exclusion")]
+        [InlineData("MaschinenStoppUserGui", "data", "temp", "Commands", "Exclusion", "Log")]
         public void NebenDerExeLiegtWasDerCodeDortBraucht(string projektordner, params string[] namen)
         {
             string bin = Installation.Bin(projektordner);
@@ -23,8 +23,8 @@ namespace MaschinenStopp.Tests
         }
 
         [Theory]
-        [InlineData("002_MaschinenStoppUserGui", "MaschinenStoppAdmin.chm", "Herunterfahren.htm", "Aufwecken.htm")]
-        [InlineData("004_MaschinenStoppUserGui", "MaschinenStoppUser.chm", "Herunterfahren.htm", "Erweitert.htm", "Aufwecken.htm")]
+        [InlineData("MaschinenStoppAdminGui", "MaschinenStoppAdmin.chm", "Herunterfahren.htm", "Aufwecken.htm")]
+        [InlineData("MaschinenStoppUserGui", "MaschinenStoppUser.chm", "Herunterfahren.htm", "Erweitert.htm", "Aufwecken.htm")]
         public void HilfeDateiHatJedeSeiteDieDieHilfeLinksOeffnen(string projektordner, string chm, params string[] seiten)
         {
             // Das Verzeichnis einer .chm fuehrt jede Seite unkomprimiert als "/Name"

@@ -48,7 +48,7 @@ namespace MaschinenStopp.Tests
     public class IdleCmdTests : IClassFixture<Desktops>, IDisposable
     {
         private readonly Desktops desktops;
-        private readonly Installation inst = new Installation("003_IdleCmd", "MaschinenStoppIdleCmd.exe",
+        private readonly Installation inst = new Installation("IdleCmd", "MaschinenStoppIdleCmd.exe",
             "counter", "countdown", "Commands", "temp", "Log", "data");
 
         public IdleCmdTests(Desktops desktops)

@@ -16,7 +16,7 @@ namespace MaschinenStopp.Tests
     {
         private const string Freigabe = "/localhost/MaschinenStopp$/Wakeup";
         private const string Mac = "001122334455";
-        private readonly Installation inst = new Installation("005_MaschinenStoppWakeupService", "MaschinenStoppWakeup.exe");
+        private readonly Installation inst = new Installation("MaschinenStoppWakeupService", "MaschinenStoppWakeup.exe");
         private readonly UdpClient port9 = new UdpClient(new IPEndPoint(IPAddress.Any, 9));
 
         public WakeupTests()
