@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 namespace MaschinenStoppSetup {
   /// <summary>
-  /// Interaktionslogik für universaldlgbox.xaml
+  /// Interaktionslogik für UniversalDlgBox.xaml
   /// </summary>
   public partial class UniversalDlgBox : Window {
     /// <summary>

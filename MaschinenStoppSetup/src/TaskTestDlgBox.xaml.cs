@@ -10,7 +10,7 @@ using System.Diagnostics;
 
 namespace MaschinenStoppSetup {
   /// <summary>
-  /// Interaktionslogik für tasktestdlgbox.xaml
+  /// Interaktionslogik für TaskTestDlgBox.xaml
   /// </summary>
   public partial class TaskTestDlgBox : Window {
     public int done = 0;

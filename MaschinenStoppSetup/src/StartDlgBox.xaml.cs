@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 namespace MaschinenStoppSetup {
   /// <summary>
-  /// Interaktionslogik für startdlgbox.xaml
+  /// Interaktionslogik für StartDlgBox.xaml
   /// </summary>
   public partial class StartDlgBox : Window {
     /// <summary>

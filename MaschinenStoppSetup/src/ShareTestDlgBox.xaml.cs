@@ -9,7 +9,7 @@ using System.Text;
 
 namespace MaschinenStoppSetup {
   /// <summary>
-  /// Interaktionslogik für sharetestdlgbox.xaml
+  /// Interaktionslogik für ShareTestDlgBox.xaml
   /// </summary>
   public partial class ShareTestDlgBox : Window {
     public int done = 0;

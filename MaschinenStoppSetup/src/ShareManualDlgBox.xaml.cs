@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace MaschinenStoppSetup {
   /// <summary>
-  /// Interaktionslogik für sharemanualdlgbox.xaml
+  /// Interaktionslogik für ShareManualDlgBox.xaml
   /// </summary>
   public partial class ShareManualDlgBox : Window {
     /// <summary>

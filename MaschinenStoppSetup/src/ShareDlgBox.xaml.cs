@@ -8,7 +8,7 @@ using System.Text;
 
 namespace MaschinenStoppSetup {
   /// <summary>
-  /// Interaktionslogik für sharedlgbox.xaml
+  /// Interaktionslogik für ShareDlgBox.xaml
   /// </summary>
   public partial class ShareDlgBox : Window {
     /// <summary>
