@@ -48,14 +48,14 @@ namespace MaschinenStoppWakeupService
 
         static void WakeupDateienEinlesenundAusfuehren()
         {
-            string tmo, tu, tr, fr, sa, so, mo, WakeOnPublicHoliday,WakeupException, MacAddress, user;
+            string uhrzeitmo, uhrzeitdi, uhrzeitmi, uhrzeitdo, uhrzeitfr, uhrzeitsa, uhrzeitso, WakeOnPublicHoliday,WakeupException, MacAddress, user;
             string pcname = "";
-            tmo = ""; tu = ""; tr = ""; fr = ""; sa = ""; so = ""; mo = ""; WakeOnPublicHoliday = ""; WakeupException = ""; MacAddress = ""; user = "";
+            uhrzeitmo = ""; uhrzeitdi = ""; uhrzeitmi = ""; uhrzeitdo = ""; uhrzeitfr = ""; uhrzeitsa = ""; uhrzeitso = ""; WakeOnPublicHoliday = ""; WakeupException = ""; MacAddress = ""; user = "";
             bool WakeOnHoliday = false;
             bool is_public_holiday = false;
             bool exception_valid = false;
             string zeile = "";
-            string pfad = "";
+            string uhrzeit = "";
 
             DateTime dt = DateTime.Now;
             dayofweek = dt.DayOfWeek.ToString();
@@ -75,7 +75,7 @@ namespace MaschinenStoppWakeupService
 
                     // Every value must be reset per file, because GetValue keeps any non-empty old
                     // value and would otherwise carry the previous computer's settings over.
-                    tmo = ""; tu = ""; tr = ""; fr = ""; sa = ""; so = ""; mo = ""; WakeupException = ""; MacAddress = ""; WakeOnPublicHoliday = ""; user = "";
+                    uhrzeitmo = ""; uhrzeitdi = ""; uhrzeitmi = ""; uhrzeitdo = ""; uhrzeitfr = ""; uhrzeitsa = ""; uhrzeitso = ""; WakeupException = ""; MacAddress = ""; WakeOnPublicHoliday = ""; user = "";
                     WakeOnHoliday = false;
                     is_public_holiday = false;
                     MacAddress = "";
@@ -90,16 +90,15 @@ namespace MaschinenStoppWakeupService
                     while (wakeupdatei.Peek() != -1) // Solange wie nicht am Ende der Datei
                     {
                         zeile = wakeupdatei.ReadLine();
-                        // The attribute read into each variable is the one named in its GetValue
-                        // call, e.g. tr holds "wed" and mo holds "sun". The weekday selection
-                        // below relies on this same pairing.
-                        tmo = GetValue(zeile, "mon", tmo);
-                        tu = GetValue(zeile, "tue", tu);
-                        tr = GetValue(zeile, "wed", tr);
-                        fr = GetValue(zeile, "thu", fr);
-                        sa = GetValue(zeile, "fri", sa);
-                        so = GetValue(zeile, "sat", so);
-                        mo = GetValue(zeile, "sun", mo);
+                        // Each variable holds the attribute of its weekday, e.g. uhrzeitmi holds "wed"
+                        // and uhrzeitso holds "sun". The weekday selection below relies on this pairing.
+                        uhrzeitmo = GetValue(zeile, "mon", uhrzeitmo);
+                        uhrzeitdi = GetValue(zeile, "tue", uhrzeitdi);
+                        uhrzeitmi = GetValue(zeile, "wed", uhrzeitmi);
+                        uhrzeitdo = GetValue(zeile, "thu", uhrzeitdo);
+                        uhrzeitfr = GetValue(zeile, "fri", uhrzeitfr);
+                        uhrzeitsa = GetValue(zeile, "sat", uhrzeitsa);
+                        uhrzeitso = GetValue(zeile, "sun", uhrzeitso);
                         WakeOnPublicHoliday = GetValue(zeile, "WakeOnPublicHoliday", WakeOnPublicHoliday);
                         WakeupException = GetValue(zeile, "WakeupException", WakeupException);
                         MacAddress = GetValue(zeile, "MacAddress", MacAddress);
@@ -110,13 +109,13 @@ namespace MaschinenStoppWakeupService
                     // Einlesen ergab:
                     if (loglevel > 1)
                     {
-                        if (dayofweek == "Monday") logg("Weckzeit Monday: " + tmo + " (Benutzer: " + user + ")");
-                        if (dayofweek == "Tuesday") logg("Weckzeit Tuesday: " + tu + " Benutzer: " + user + ")");
-                        if (dayofweek == "Wednesday") logg("Weckzeit Wednesday: " + tr + " (Benutzer: " + user + ")");
-                        if (dayofweek == "Thursday") logg("Weckzeit Thursday: " + fr + " (Benutzer: " + user + ")");
-                        if (dayofweek == "Friday") logg("Weckzeit Friday: " + sa + " (Benutzer: " + user + ")");
-                        if (dayofweek == "Saturday") logg("Weckzeit Saturday: " + so + " (Benutzer: " + user + ")");
-                        if (dayofweek == "Sunday") logg("Weckzeit Sunday: " + mo + " (Benutzer: " + user + ")");
+                        if (dayofweek == "Monday") logg("Weckzeit Monday: " + uhrzeitmo + " (Benutzer: " + user + ")");
+                        if (dayofweek == "Tuesday") logg("Weckzeit Tuesday: " + uhrzeitdi + " Benutzer: " + user + ")");
+                        if (dayofweek == "Wednesday") logg("Weckzeit Wednesday: " + uhrzeitmi + " (Benutzer: " + user + ")");
+                        if (dayofweek == "Thursday") logg("Weckzeit Thursday: " + uhrzeitdo + " (Benutzer: " + user + ")");
+                        if (dayofweek == "Friday") logg("Weckzeit Friday: " + uhrzeitfr + " (Benutzer: " + user + ")");
+                        if (dayofweek == "Saturday") logg("Weckzeit Saturday: " + uhrzeitsa + " (Benutzer: " + user + ")");
+                        if (dayofweek == "Sunday") logg("Weckzeit Sunday: " + uhrzeitso + " (Benutzer: " + user + ")");
                     }
 
                     // Only the exact text "1" enables waking on holidays. Any other value, or a
@@ -131,15 +130,15 @@ namespace MaschinenStoppWakeupService
                             is_public_holiday = true;
                         }
                     }
-                    // pfad receives the raw value for today only. It stays "" when that day's
+                    // uhrzeit receives the raw value for today only. It stays "" when that day's
                     // entry is missing, and "" is never enabled.
-                    if (dayofweek.ToLower() == "monday") pfad = tmo;
-                    if (dayofweek.ToLower() == "tuesday") pfad = tu;
-                    if (dayofweek.ToLower() == "wednesday") pfad = tr;
-                    if (dayofweek.ToLower() == "thursday") pfad = fr;
-                    if (dayofweek.ToLower() == "friday") pfad = sa;
-                    if (dayofweek.ToLower() == "saturday") pfad = so;
-                    if (dayofweek.ToLower() == "sunday") pfad = mo;
+                    if (dayofweek.ToLower() == "monday") uhrzeit = uhrzeitmo;
+                    if (dayofweek.ToLower() == "tuesday") uhrzeit = uhrzeitdi;
+                    if (dayofweek.ToLower() == "wednesday") uhrzeit = uhrzeitmi;
+                    if (dayofweek.ToLower() == "thursday") uhrzeit = uhrzeitdo;
+                    if (dayofweek.ToLower() == "friday") uhrzeit = uhrzeitfr;
+                    if (dayofweek.ToLower() == "saturday") uhrzeit = uhrzeitsa;
+                    if (dayofweek.ToLower() == "sunday") uhrzeit = uhrzeitso;
 
                     // Prüfen ob gerade Ausnahme
                     exception_valid = ExceptionValid(WakeupException);
@@ -151,20 +150,20 @@ namespace MaschinenStoppWakeupService
                             logg(pcname + " wird nicht geweckt wegen Ausnahme des Benutzers: ...");
                         if (is_public_holiday == true)
                             logg(pcname + " wird nicht geweckt wegen Ausnahme wegen Feiertag: ...");
-                        if (ValueIsEnabled(pfad) == false) logg("Heute nicht wecken");
-                        if (ValueIsEnabled(pfad) == true)
+                        if (ValueIsEnabled(uhrzeit) == false) logg("Heute nicht wecken");
+                        if (ValueIsEnabled(uhrzeit) == true)
                         {
-                            pfad = pfad.Replace("/1", "");
+                            uhrzeit = uhrzeit.Replace("/1", "");
                             // With the "/1" flag removed, a time-only string such as "07:30" is
                             // converted to today's date at that time, so the difference below is
                             // measured against today.
-                            DateTime ag_time = Convert.ToDateTime(pfad);
-                            if (loglevel > 1) logg("Heute wecken um: " + ag_time.ToString());
-                            output_string = output_string + " - Weckzeit: " + ag_time.ToString();
+                            DateTime weckzeit = Convert.ToDateTime(uhrzeit);
+                            if (loglevel > 1) logg("Heute wecken um: " + weckzeit.ToString());
+                            output_string = output_string + " - Weckzeit: " + weckzeit.ToString();
                             dt = DateTime.Now;
                             // This is negative before the wake time, so earlier runs fall through
                             // both windows.
-                            TimeSpan difference = dt.Subtract(ag_time);
+                            TimeSpan difference = dt.Subtract(weckzeit);
                             double secsdifference = difference.TotalSeconds;
                             logg(output_string);
                             // A wake-up is sent only if this run falls within the first 60 seconds
