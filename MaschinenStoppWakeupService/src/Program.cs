@@ -378,7 +378,6 @@ namespace MaschinenStoppWakeupService
             int i_sm1_neg, i_sm2_neg, i_sm3_neg, i_sm4_neg;
             int i;
             int i_result1, i_result2, i_result3, i_result4;
-            string dummy;
             string broadcast;
             try
             {
@@ -406,9 +405,8 @@ namespace MaschinenStoppWakeupService
                 i_result3 = i | i_sm3_neg;
                 i = int.Parse(GetByte(ip_address, 4));
                 i_result4 = i | i_sm4_neg;
-                dummy = i_result1.ToString() + "." + i_result2.ToString() + "." +
+                broadcast = i_result1.ToString() + "." + i_result2.ToString() + "." +
                     i_result3.ToString() + "." + i_result4.ToString();
-                broadcast = dummy;
                 return (broadcast);
             } catch (Exception)
             {
@@ -427,11 +425,9 @@ namespace MaschinenStoppWakeupService
             }
 
             int x = 0;
-            char zeichen;
             foreach (char ch in ip_address)
             {
-                zeichen = ch;
-                if (zeichen == '.')
+                if (ch == '.')
                 {
                     x += 1;
                 }
@@ -457,9 +453,8 @@ namespace MaschinenStoppWakeupService
                 // The broadcast address is computed from the first IPv4 address of the host.
                 wert = Array.Find(IPHost.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork).ToString();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string meldung = ex.Message;
             }
             return wert;
         } // HostName_zu_IP
@@ -521,7 +516,6 @@ namespace MaschinenStoppWakeupService
         {
         // Liest ein Wert aus einer Datei
         // Beispiel: path=c:\test\test.cfg
-            string ausgabe;
             string zeile;
             string rueckgabewert = "";
             try
@@ -530,11 +524,10 @@ namespace MaschinenStoppWakeupService
                 while (wertedatei.Peek() != -1) // Solange nicht am Ende der Datei
                 {
                     zeile = wertedatei.ReadLine();
-                    ausgabe = zeile;
                     // Matching uses Contains on the whole lowercased line, so the key must be
                     // passed in lower case. The last matching line in the file wins, and a missing
                     // file returns "".
-                    if (ausgabe.ToLower().Contains(wert) & ausgabe.ToLower().Contains("="))
+                    if (zeile.ToLower().Contains(wert) & zeile.ToLower().Contains("="))
                     {
                         int ix = zeile.IndexOf("=");
                         if (ix > -1)
