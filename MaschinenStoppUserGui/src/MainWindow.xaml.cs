@@ -168,10 +168,10 @@ namespace MaschinenStoppUserGui
         private void EffectiveProfileEinlesen()
         {
           string s = "";
-          string wert = "";
-          string wertrest = "";
-          string wert1 = "";
-          string wert2 = "";
+          string idletime = "";
+          string delay = "";
+          string action = "";
+          string directhibernation = "";
 
           EffektivesProfil.Server = "";
           EffektivesProfil.Action = "";
@@ -261,10 +261,10 @@ namespace MaschinenStoppUserGui
 
                  EffektivesProfil.Server = GetValue(s, "server", EffektivesProfil.Server);
 
-                 wert = GetValue(s, "idletime", wert);
-                 wertrest = GetValue(s, "delay", wertrest);
-                 wert1 = GetValue(s, "action", wert1);
-                 wert2 = GetValue(s, "directhibernation", wert2);
+                 idletime = GetValue(s, "idletime", idletime);
+                 delay = GetValue(s, "delay", delay);
+                 action = GetValue(s, "action", action);
+                 directhibernation = GetValue(s, "directhibernation", directhibernation);
 
 
                  EffektivesProfil.RegularExclusions[0, 0] = GetValue(s, "mon0", EffektivesProfil.RegularExclusions[0, 0]);
@@ -306,44 +306,44 @@ namespace MaschinenStoppUserGui
           int z;
 
           // Idletime
-          z = get_position_nooverride(wert);
+          z = get_position_nooverride(idletime);
           if (z > -1)   // "<NoOverride>"
           {
-              wert = wert.Substring(0, z - 1);
+              idletime = idletime.Substring(0, z - 1);
               EffektivesProfil.IdleTimeScope = "<NoOverride>";
           }
 
           // Delay
-          z = get_position_nooverride(wertrest);
+          z = get_position_nooverride(delay);
           if (z > -1)   // "<NoOverride>"
           {
-              wertrest = wertrest.Substring(0, z - 1);
+              delay = delay.Substring(0, z - 1);
               EffektivesProfil.DelayScope = "<NoOverride>";
           }
 
           // Action
-          z = get_position_nooverride(wert1);
+          z = get_position_nooverride(action);
           if (z > -1)   // "<NoOverride>"
           {
-              wert1 = wert1.Substring(0, z - 1);
+              action = action.Substring(0, z - 1);
               EffektivesProfil.ActionScope = "<NoOverride>";
           }
 
           // DirectHibernation
-          z = get_position_nooverride(wert2);
+          z = get_position_nooverride(directhibernation);
           if (z > -1)   // "<NoOverride>"
           {
-              wert2 = wert2.Substring(0, z - 1);
+              directhibernation = directhibernation.Substring(0, z - 1);
               EffektivesProfil.DirectHibernationScope = "<NoOverride>";
           }
 
 
           // int values from string for later use; an empty or invalid value gives 0, for
           // DirectHibernation -1 (off)
-          EffektivesProfil.IdleTime           = int.TryParse(wert, out z) ? z : 0;
-          EffektivesProfil.Delay              = int.TryParse(wertrest, out z) ? z : 0;
-          EffektivesProfil.Action             = wert1;
-          EffektivesProfil.DirectHibernation  = int.TryParse(wert2, out z) ? z : -1;
+          EffektivesProfil.IdleTime           = int.TryParse(idletime, out z) ? z : 0;
+          EffektivesProfil.Delay              = int.TryParse(delay, out z) ? z : 0;
+          EffektivesProfil.Action             = action;
+          EffektivesProfil.DirectHibernation  = int.TryParse(directhibernation, out z) ? z : -1;
 
           for (int i = 0; i < 7; i++)
           {
