@@ -667,7 +667,7 @@ namespace MaschinenStoppUserGui
     private void ButtonWakeupSpeichern_Click(object sender, RoutedEventArgs e)
         {
 
-            string MyAndAgain = "0";
+            string aktiv = "0";
             string FileName = this.owndir + "\\data" + "\\" + this.hostname + ".cfg";
 
 
@@ -691,68 +691,68 @@ namespace MaschinenStoppUserGui
             contents = contents + "\r\n" + "User=" + username;
 
             if (this.CheckBoxAufweckenMo.IsChecked == true)
-                  MyAndAgain = "1";
+                  aktiv = "1";
             else
-                  MyAndAgain = "0";
+                  aktiv = "0";
 
-            contents  = contents + "\r\n" + "mon=" + TextBoxAufweckenMo.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "mon=" + TextBoxAufweckenMo.Text + "/" + aktiv;
 
 
             if (this.CheckBoxAufweckenDi.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "tue=" + TextBoxAufweckenDi.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "tue=" + TextBoxAufweckenDi.Text + "/" + aktiv;
 
 
             if (this.CheckBoxAufweckenMi.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "wed=" + TextBoxAufweckenMi.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "wed=" + TextBoxAufweckenMi.Text + "/" + aktiv;
 
 
             if (this.CheckBoxAufweckenDo.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "thu=" + TextBoxAufweckenDo.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "thu=" + TextBoxAufweckenDo.Text + "/" + aktiv;
 
 
 
             if (this.CheckBoxAufweckenFr.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "fri=" + TextBoxAufweckenFr.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "fri=" + TextBoxAufweckenFr.Text + "/" + aktiv;
 
 
             if (this.CheckBoxAufweckenSa.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "sat=" + TextBoxAufweckenSa.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "sat=" + TextBoxAufweckenSa.Text + "/" + aktiv;
 
 
             if (this.CheckBoxAufweckenSo.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "sun=" + TextBoxAufweckenSo.Text + "/" + MyAndAgain;
+            contents  = contents + "\r\n" + "sun=" + TextBoxAufweckenSo.Text + "/" + aktiv;
 
 
             if (this.CheckBoxAufweckenFeiertage.IsChecked == true)
-              MyAndAgain = "1";
+              aktiv = "1";
             else
-              MyAndAgain = "0";
+              aktiv = "0";
 
-            contents  = contents + "\r\n" + "WakeOnPublicHoliday=" + MyAndAgain;
+            contents  = contents + "\r\n" + "WakeOnPublicHoliday=" + aktiv;
 
 
 
@@ -1098,7 +1098,6 @@ namespace MaschinenStoppUserGui
 
         private void WakeUpEinlesenUndAnzeigen()
         {
-          String twostring = "";
           String mo = "";
           String di = "";
           String mi = "";
@@ -1106,7 +1105,7 @@ namespace MaschinenStoppUserGui
           String sa = "";
           String so = "";
           String doo = "";
-          String payFeiertage = "";
+          String feiertage = "";
           String WakeupException = "";
 
           string FileName = this.MaschinenStoppShare + "\\Wakeup" + "\\" + this.hostname + ".cfg";
@@ -1127,7 +1126,7 @@ namespace MaschinenStoppUserGui
                   sa = GetValue(s, "sat", sa);
                   so = GetValue(s, "sun", so);
 
-                  payFeiertage = GetValue(s, "WakeOnPublicHoliday", payFeiertage);
+                  feiertage = GetValue(s, "WakeOnPublicHoliday", feiertage);
 
                   WakeupException = GetValue(s, "WakeupException", WakeupException);
 
@@ -1252,7 +1251,7 @@ namespace MaschinenStoppUserGui
 
 
 
-          if (payFeiertage == "1")
+          if (feiertage == "1")
           {
                 this.CheckBoxAufweckenFeiertage.IsChecked = true;
           }

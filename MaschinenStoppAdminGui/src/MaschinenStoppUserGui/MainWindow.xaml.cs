@@ -749,7 +749,7 @@ namespace MaschinenStoppUserGui
             string	uhrzeitsa                           = "";
             string	uhrzeitso                           = "";
             bool	WakeOnPublicHoliday                 = false;
-            string	useraction                          = "";
+            string	feiertage                           = "";
             string  WakeupException                     = "";
 
             profiledir = MaschinenStoppShare + "\\Wakeup";
@@ -776,8 +776,8 @@ namespace MaschinenStoppUserGui
                     uhrzeitfr                 = GetValue(buf, "fri", uhrzeitfr);
                     uhrzeitsa                 = GetValue(buf, "sat", uhrzeitsa);
                     uhrzeitso                 = GetValue(buf, "sun", uhrzeitso);
-                    useraction                = GetValue(buf, "WakeOnPublicHoliday", useraction);
-                    if (useraction == "1") WakeOnPublicHoliday = true;
+                    feiertage                 = GetValue(buf, "WakeOnPublicHoliday", feiertage);
+                    if (feiertage == "1") WakeOnPublicHoliday = true;
                     if (WakeOnPublicHoliday) CheckBoxAufweckenFeiertage.IsChecked = true;
                     WakeupException           = GetValue(buf, "WakeupException", WakeupException);
                 }
@@ -1066,7 +1066,7 @@ namespace MaschinenStoppUserGui
 
         private void WakeupSpeichern(string profilname, string show) {
 
-            string datum    = "0";
+            string aktiv    = "0";
             string cfgfile  = MaschinenStoppShare + "\\Wakeup\\" + profilname + ".cfg";
 
             if (!PlausibilityCheck_Wakeup()) return;
@@ -1078,30 +1078,30 @@ namespace MaschinenStoppUserGui
 
             string mystring = "";
             mystring        = "MacAddress="+TextBoxMacaddress.Text + '\r' + '\n' + "User="+WakeupUsername;
-            if ((bool)CheckBoxAufweckenMo.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "mon=" + TextBoxAufweckenMo.Text + "/"+datum;
-            if ((bool)CheckBoxAufweckenDi.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "tue=" + TextBoxAufweckenDi.Text + "/"+datum ;
-            if ((bool)CheckBoxAufweckenMi.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "wed=" + TextBoxAufweckenMi.Text + "/"+datum ;
-            if ((bool)CheckBoxAufweckenDo.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "thu=" + TextBoxAufweckenDo.Text + "/"+datum ;
-            if ((bool)CheckBoxAufweckenFr.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "fri=" + TextBoxAufweckenFr.Text + "/"+datum ;
-            if ((bool)CheckBoxAufweckenSa.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "sat=" + TextBoxAufweckenSa.Text + "/"+datum ;
-            if ((bool)CheckBoxAufweckenSo.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "sun=" + TextBoxAufweckenSo.Text + "/"+datum ;
-            if ((bool)CheckBoxAufweckenFeiertage.IsChecked) datum="1";
-            else datum="0";
-            mystring = mystring + '\r' + '\n' + "WakeOnPublicHoliday=" + datum;
+            if ((bool)CheckBoxAufweckenMo.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "mon=" + TextBoxAufweckenMo.Text + "/"+aktiv;
+            if ((bool)CheckBoxAufweckenDi.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "tue=" + TextBoxAufweckenDi.Text + "/"+aktiv ;
+            if ((bool)CheckBoxAufweckenMi.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "wed=" + TextBoxAufweckenMi.Text + "/"+aktiv ;
+            if ((bool)CheckBoxAufweckenDo.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "thu=" + TextBoxAufweckenDo.Text + "/"+aktiv ;
+            if ((bool)CheckBoxAufweckenFr.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "fri=" + TextBoxAufweckenFr.Text + "/"+aktiv ;
+            if ((bool)CheckBoxAufweckenSa.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "sat=" + TextBoxAufweckenSa.Text + "/"+aktiv ;
+            if ((bool)CheckBoxAufweckenSo.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "sun=" + TextBoxAufweckenSo.Text + "/"+aktiv ;
+            if ((bool)CheckBoxAufweckenFeiertage.IsChecked) aktiv="1";
+            else aktiv="0";
+            mystring = mystring + '\r' + '\n' + "WakeOnPublicHoliday=" + aktiv;
 
             if((bool)CheckBoxWakeupException.IsChecked) {
             
