@@ -825,33 +825,33 @@ namespace MaschinenStoppUserGui
 
           String shutdown_mode = "";
 
-          string Exclusion    = "";     //    "<NoOverride>"  wird vom Admin-Profil vorgegeben.
-          string Exclusion11  = "";
-          string Exclusion12  = "";
-          string Exclusion13  = "";
+          string mo0  = "";       //    "<NoOverride>"  wird vom Admin-Profil vorgegeben.
+          string mo1  = "";
+          string mo2  = "";
 
-          string Exclusion21  = "";
-          string Exclusion22  = "";
-          string Exclusion23  = "";
+          string di0  = "";
+          string di1  = "";
+          string di2  = "";
 
-          string Exclusion31  = "";
-          string Exclusion32  = "";
-          string Exclusion33  = "";
+          string mi0  = "";
+          string mi1  = "";
+          string mi2  = "";
 
-          string Exclusion41  = "";
-          string Exclusion42  = "";
-          string Exclusion43  = "";
+          string do0  = "";
+          string do1  = "";
+          string do2  = "";
 
-          string Exclusion51  = "";
-          string Exclusion52  = "";
-          string Exclusion53  = "";
+          string fr0  = "";
+          string fr1  = "";
+          string fr2  = "";
 
-          string Exclusion61  = "";
-          string Exclusion62  = "";
-          string Exclusion63  = "";
+          string sa0  = "";
+          string sa1  = "";
+          string sa2  = "";
 
-          string Exclusion71  = "";
-          string Exclusion72  = "";
+          string so0  = "";
+          string so1  = "";
+          string so2  = "";
 
           string sysadminIdlevalue         = "";
           string sysadminDelayvalue        = "";
@@ -875,66 +875,66 @@ namespace MaschinenStoppUserGui
               shutdown_mode = "standby";
 
           if (TextBoxShutdownMo0.IsEnabled == false)
-              Exclusion = "<NoOverride>";
+              mo0 = "<NoOverride>";
           if (TextBoxShutdownMo1.IsEnabled == false)
-              Exclusion11 = "<NoOverride>";
+              mo1 = "<NoOverride>";
 
          if (TextBoxShutdownMo2.IsEnabled == false)
-              Exclusion12 = "<NoOverride>";
+              mo2 = "<NoOverride>";
 
          if (TextBoxShutdownDi0.IsEnabled == false)
-              Exclusion13 = "<NoOverride>";
+              di0 = "<NoOverride>";
 
          if (TextBoxShutdownDi1.IsEnabled == false)
-              Exclusion21 = "<NoOverride>";
+              di1 = "<NoOverride>";
 
          if (TextBoxShutdownDi2.IsEnabled == false)
-              Exclusion22 = "<NoOverride>";
+              di2 = "<NoOverride>";
 
          if (TextBoxShutdownMi0.IsEnabled == false)
-              Exclusion23 = "<NoOverride>";
+              mi0 = "<NoOverride>";
 
          if (TextBoxShutdownMi1.IsEnabled == false)
-              Exclusion31 = "<NoOverride>";
+              mi1 = "<NoOverride>";
 
          if (TextBoxShutdownMi2.IsEnabled == false)
-              Exclusion32 = "<NoOverride>";
+              mi2 = "<NoOverride>";
 
          if (TextBoxShutdownDo0.IsEnabled == false)
-              Exclusion33 = "<NoOverride>";
+              do0 = "<NoOverride>";
 
          if (TextBoxShutdownDo1.IsEnabled == false)
-              Exclusion41 = "<NoOverride>";
+              do1 = "<NoOverride>";
 
          if (TextBoxShutdownDo2.IsEnabled == false)
-              Exclusion42 = "<NoOverride>";
+              do2 = "<NoOverride>";
 
          if (TextBoxShutdownFr0.IsEnabled == false)
-              Exclusion43 = "<NoOverride>";
+              fr0 = "<NoOverride>";
 
          if (TextBoxShutdownFr1.IsEnabled == false)
-              Exclusion51 = "<NoOverride>";
+              fr1 = "<NoOverride>";
 
          if (TextBoxShutdownFr2.IsEnabled == false)
-              Exclusion52 = "<NoOverride>";
+              fr2 = "<NoOverride>";
 
          if (TextBoxShutdownSa0.IsEnabled == false)
-              Exclusion53 = "<NoOverride>";
+              sa0 = "<NoOverride>";
 
          if (TextBoxShutdownSa1.IsEnabled == false)
-              Exclusion61 = "<NoOverride>";
+              sa1 = "<NoOverride>";
 
          if (TextBoxShutdownSa2.IsEnabled == false)
-              Exclusion62 = "<NoOverride>";
+              sa2 = "<NoOverride>";
 
          if (TextBoxShutdownSo0.IsEnabled == false)
-              Exclusion63 = "<NoOverride>";
+              so0 = "<NoOverride>";
 
          if (TextBoxShutdownSo1.IsEnabled == false)
-              Exclusion71 = "<NoOverride>";
+              so1 = "<NoOverride>";
 
          if (TextBoxShutdownSo2.IsEnabled == false)
-              Exclusion72 = "<NoOverride>";
+              so2 = "<NoOverride>";
 
 
           if (this.TextBoxHibernateIdle.IsEnabled == false)
@@ -967,33 +967,33 @@ namespace MaschinenStoppUserGui
           contents  = contents + "\r\n" + "delay="      + TextBoxHibernateDelay.Text  + sysadminDelayvalue;
           contents  = contents + "\r\n" + "directhibernation=" + mytextvalue          + sysadminDirectHibvalue;
 
-          contents  = contents + "\r\n" + "mon0="       + TextBoxShutdownMo0.Text     + Exclusion;
-          contents  = contents + "\r\n" + "mon1="       + TextBoxShutdownMo1.Text     + Exclusion11;
-          contents  = contents + "\r\n" + "mon2="       + TextBoxShutdownMo2.Text     + Exclusion12;
+          contents  = contents + "\r\n" + "mon0="       + TextBoxShutdownMo0.Text     + mo0;
+          contents  = contents + "\r\n" + "mon1="       + TextBoxShutdownMo1.Text     + mo1;
+          contents  = contents + "\r\n" + "mon2="       + TextBoxShutdownMo2.Text     + mo2;
 
-          contents  = contents + "\r\n" + "tue0="       + TextBoxShutdownDi0.Text     + Exclusion13;
-          contents  = contents + "\r\n" + "tue1="       + TextBoxShutdownDi1.Text     + Exclusion21;
-          contents  = contents + "\r\n" + "tue2="       + TextBoxShutdownDi2.Text     + Exclusion22;
+          contents  = contents + "\r\n" + "tue0="       + TextBoxShutdownDi0.Text     + di0;
+          contents  = contents + "\r\n" + "tue1="       + TextBoxShutdownDi1.Text     + di1;
+          contents  = contents + "\r\n" + "tue2="       + TextBoxShutdownDi2.Text     + di2;
 
-          contents  = contents + "\r\n" + "wed0="       + TextBoxShutdownMi0.Text     + Exclusion23;
-          contents  = contents + "\r\n" + "wed1="       + TextBoxShutdownMi1.Text     + Exclusion31;
-          contents  = contents + "\r\n" + "wed2="       + TextBoxShutdownMi2.Text     + Exclusion32;
+          contents  = contents + "\r\n" + "wed0="       + TextBoxShutdownMi0.Text     + mi0;
+          contents  = contents + "\r\n" + "wed1="       + TextBoxShutdownMi1.Text     + mi1;
+          contents  = contents + "\r\n" + "wed2="       + TextBoxShutdownMi2.Text     + mi2;
 
-          contents  = contents + "\r\n" + "thu0="       + TextBoxShutdownDo0.Text     + Exclusion33;
-          contents  = contents + "\r\n" + "thu1="       + TextBoxShutdownDo1.Text     + Exclusion41;
-          contents  = contents + "\r\n" + "thu2="       + TextBoxShutdownDo2.Text     + Exclusion42;
+          contents  = contents + "\r\n" + "thu0="       + TextBoxShutdownDo0.Text     + do0;
+          contents  = contents + "\r\n" + "thu1="       + TextBoxShutdownDo1.Text     + do1;
+          contents  = contents + "\r\n" + "thu2="       + TextBoxShutdownDo2.Text     + do2;
 
-          contents  = contents + "\r\n" + "fri0="       + TextBoxShutdownFr0.Text     + Exclusion43;
-          contents  = contents + "\r\n" + "fri1="       + TextBoxShutdownFr1.Text     + Exclusion51;
-          contents  = contents + "\r\n" + "fri2="       + TextBoxShutdownFr2.Text     + Exclusion52;
+          contents  = contents + "\r\n" + "fri0="       + TextBoxShutdownFr0.Text     + fr0;
+          contents  = contents + "\r\n" + "fri1="       + TextBoxShutdownFr1.Text     + fr1;
+          contents  = contents + "\r\n" + "fri2="       + TextBoxShutdownFr2.Text     + fr2;
 
-          contents  = contents + "\r\n" + "sat0="       + TextBoxShutdownSa0.Text     + Exclusion53;
-          contents  = contents + "\r\n" + "sat1="       + TextBoxShutdownSa1.Text     + Exclusion61;
-          contents  = contents + "\r\n" + "sat2="       + TextBoxShutdownSa2.Text     + Exclusion62;
+          contents  = contents + "\r\n" + "sat0="       + TextBoxShutdownSa0.Text     + sa0;
+          contents  = contents + "\r\n" + "sat1="       + TextBoxShutdownSa1.Text     + sa1;
+          contents  = contents + "\r\n" + "sat2="       + TextBoxShutdownSa2.Text     + sa2;
 
-          contents  = contents + "\r\n" + "sun0="       + TextBoxShutdownSo0.Text     + Exclusion63;
-          contents  = contents + "\r\n" + "sun1="       + TextBoxShutdownSo1.Text     + Exclusion71;
-          contents  = contents + "\r\n" + "sun2="       + TextBoxShutdownSo2.Text     + Exclusion72;
+          contents  = contents + "\r\n" + "sun0="       + TextBoxShutdownSo0.Text     + so0;
+          contents  = contents + "\r\n" + "sun1="       + TextBoxShutdownSo1.Text     + so1;
+          contents  = contents + "\r\n" + "sun2="       + TextBoxShutdownSo2.Text     + so2;
 
 
           StreamWriter sw;
