@@ -95,29 +95,28 @@ namespace MaschinenStopp
         {
             // Exclusions start as 7 rows by 3 columns, each cell set to an empty string, so a
             // reader of any cell gets a string and never null.
-            var privexclusioninit = new string[7,3];
-            privexclusioninit[0,0] = "";
-            privexclusioninit[0,1] = "";
-            privexclusioninit[0,2] = "";
-            privexclusioninit[1,0] = "";
-            privexclusioninit[1,1] = "";
-            privexclusioninit[1,2] = "";
-            privexclusioninit[2,0] = "";
-            privexclusioninit[2,1] = "";
-            privexclusioninit[2,2] = "";
-            privexclusioninit[3,0] = "";
-            privexclusioninit[3,1] = "";
-            privexclusioninit[3,2] = "";
-            privexclusioninit[4,0] = "";
-            privexclusioninit[4,1] = "";
-            privexclusioninit[4,2] = "";
-            privexclusioninit[5,0] = "";
-            privexclusioninit[5,1] = "";
-            privexclusioninit[5,2] = "";
-            privexclusioninit[6,0] = "";
-            privexclusioninit[6,1] = "";
-            privexclusioninit[6,2] = "";
-            privexclusion = privexclusioninit;
+            privexclusion = new string[7,3];
+            privexclusion[0,0] = "";
+            privexclusion[0,1] = "";
+            privexclusion[0,2] = "";
+            privexclusion[1,0] = "";
+            privexclusion[1,1] = "";
+            privexclusion[1,2] = "";
+            privexclusion[2,0] = "";
+            privexclusion[2,1] = "";
+            privexclusion[2,2] = "";
+            privexclusion[3,0] = "";
+            privexclusion[3,1] = "";
+            privexclusion[3,2] = "";
+            privexclusion[4,0] = "";
+            privexclusion[4,1] = "";
+            privexclusion[4,2] = "";
+            privexclusion[5,0] = "";
+            privexclusion[5,1] = "";
+            privexclusion[5,2] = "";
+            privexclusion[6,0] = "";
+            privexclusion[6,1] = "";
+            privexclusion[6,2] = "";
             // The scope array has the same 7 by 3 shape but its cells are left null, unlike the
             // exclusion array; code reading scopes must handle null.
             privexclusionscope = new string[7,3];

@@ -1035,21 +1035,17 @@ namespace MaschinenStoppUserGui
 
         static string CalculateChecksum(String daten)
         {
-            int merke = 0;
             int sum = 0;
             string checksum = "100";
             int i = 2;
-            int j = 2;
 
 
             foreach (char c in daten)
             {
-                merke = (int)c;
-
-                sum = sum + merke * i;
+                sum = sum + c * i;
                 if ((i += 3) >= 30)
                 {
-                    i = 2; j++;
+                    i = 2;
                 }
             }
 

@@ -520,37 +520,35 @@ namespace MaschinenStoppUserGui
 
         private void ProfilAnzeigen (string profilname) {
 
-            string[,] e = new string[7,3];
+            string[,] exclusions = new string[7,3];
 
-            e[0,0] = "";
-            e[0,1] = "";
-            e[0,2] = "";
+            exclusions[0,0] = "";
+            exclusions[0,1] = "";
+            exclusions[0,2] = "";
 
-            e[1,0] = "";
-            e[1,1] = "";
-            e[1,2] = "";
+            exclusions[1,0] = "";
+            exclusions[1,1] = "";
+            exclusions[1,2] = "";
 
-            e[2,0] = "";
-            e[2,1] = "";
-            e[2,2] = "";
+            exclusions[2,0] = "";
+            exclusions[2,1] = "";
+            exclusions[2,2] = "";
 
-            e[3,0] = "";
-            e[3,1] = "";
-            e[3,2] = "";
+            exclusions[3,0] = "";
+            exclusions[3,1] = "";
+            exclusions[3,2] = "";
 
-            e[4,0] = "";
-            e[4,1] = "";
-            e[4,2] = "";
+            exclusions[4,0] = "";
+            exclusions[4,1] = "";
+            exclusions[4,2] = "";
 
-            e[5,0] = "";
-            e[5,1] = "";
-            e[5,2] = "";
+            exclusions[5,0] = "";
+            exclusions[5,1] = "";
+            exclusions[5,2] = "";
 
-            e[6,0] = "";
-            e[6,1] = "";
-            e[6,2] = "";
-
-            string[,] exclusions = e;
+            exclusions[6,0] = "";
+            exclusions[6,1] = "";
+            exclusions[6,2] = "";
 
             int pos = 0;
             bool found = false;
