@@ -257,8 +257,8 @@ namespace IdleCmd
                             // Delay minutes become seconds. With delay 30: 1800 s, msg.exe /TIME
                             // 1795, acknowledge threshold 1794.
                             int intDelaySeconds = delay * 60;
-                            int intDelaySeconds2 = intDelaySeconds - 5;
-                            int intDelaySeconds3 = intDelaySeconds - 6;
+                            int intMsgTimeSeconds = intDelaySeconds - 5;
+                            int intAckSeconds = intDelaySeconds - 6;
                             // Stays false if msg.exe cannot be started: no message, no acknowledgement.
                             bool msgGezeigt = false;
                             try
@@ -293,7 +293,7 @@ namespace IdleCmd
                                 p2.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                                 // "*" addresses every session on the local server. /W blocks until
                                 // OK or timeout, and WaitForExit below depends on that.
-                                p2.StartInfo.Arguments = "* /SERVER:localhost /W /TIME:" + intDelaySeconds2 + " \"Dieser Computer wird in " + delay.ToString() + " Minuten (um " + strUhr + " Uhr) " + actionString + "\r\rSie können das vermeiden, indem Sie diesen Hinweis mit OK bestätigen.\"";
+                                p2.StartInfo.Arguments = "* /SERVER:localhost /W /TIME:" + intMsgTimeSeconds + " \"Dieser Computer wird in " + delay.ToString() + " Minuten (um " + strUhr + " Uhr) " + actionString + "\r\rSie können das vermeiden, indem Sie diesen Hinweis mit OK bestätigen.\"";
                                 p2.Start();
                                 // The wait is required: the elapsed time after it decides whether
                                 // the user acknowledged.
@@ -307,8 +307,8 @@ namespace IdleCmd
 
                             MsgAusblendezeitSpeichern();
 
-                            DateTime intnow = DateTime.Now;
-                            TimeSpan intdiff = intnow.Subtract(MsgEinblendezeit);
+                            DateTime jetzt = DateTime.Now;
+                            TimeSpan differenz = jetzt.Subtract(MsgEinblendezeit);
                             if (loglevel > 1)
                             {
                                 logg("Loglevel: " + loglevel.ToString());
@@ -316,7 +316,7 @@ namespace IdleCmd
                             // msg.exe /W returns either on OK or when its timeout ends. A timeout
                             // returns after about 1795 s, which is above the 1794 threshold, so
                             // only an earlier return counts as acknowledged.
-                            if (msgGezeigt && (intdiff.TotalSeconds < intDelaySeconds3))
+                            if (msgGezeigt && (differenz.TotalSeconds < intAckSeconds))
                             {
                                 if (loglevel == 1) // kurztext
                                 {
@@ -324,7 +324,7 @@ namespace IdleCmd
                                 }
                                 if (loglevel > 1)
                                 {
-                                    logg("Nach " + intdiff.TotalSeconds.ToString() + " Sek. wurde die MSG-Nachricht vom Anwender bestaetigt (" + intdiff.TotalSeconds.ToString() + " < " + intDelaySeconds3.ToString() + "), loesche alle Counter-Dateien und Hibernate.flag");
+                                    logg("Nach " + differenz.TotalSeconds.ToString() + " Sek. wurde die MSG-Nachricht vom Anwender bestaetigt (" + differenz.TotalSeconds.ToString() + " < " + intAckSeconds.ToString() + "), loesche alle Counter-Dateien und Hibernate.flag");
                                 }
                                 // Acknowledgement resets the idle count and removes the flag, so
                                 // the next trigger needs a full idletime of runs again.
@@ -345,7 +345,7 @@ namespace IdleCmd
                                 }
                                 if (loglevel > 1)
                                 {
-                                    logg("Benutzer hat NICHT bestaetigt (" + intdiff.TotalSeconds.ToString() + " > " + intDelaySeconds3.ToString() + "), erzeuge Hibernate.flag");
+                                    logg("Benutzer hat NICHT bestaetigt (" + differenz.TotalSeconds.ToString() + " > " + intAckSeconds.ToString() + "), erzeuge Hibernate.flag");
                                 }
                                 // Recreates the flag that was created before the warning, so it is
                                 // present after the wait.
@@ -543,12 +543,12 @@ namespace IdleCmd
         static void MsgAusblendezeitSpeichern()
         {
             // Jetzt den Zeitpunkt speichern wann das MSG-Popup (Wartungshinweis) vom Anwender bestaetigt wurde
-            DateTime intnow = DateTime.Now;
-            string strMsgAcknowledge = intnow.ToUniversalTime().ToString();
+            DateTime jetzt = DateTime.Now;
+            string strMsgAcknowledge = jetzt.ToUniversalTime().ToString();
             TextdateiErzeugen(owndir + @"\temp\MsgPopupAcknowledgeTimeLoggedOff.txt", strMsgAcknowledge);
 
-            TimeSpan intdiff = intnow.Subtract(MsgEinblendezeit);
-            if (loglevel > 2) logg("MSG-Differenz: " + intdiff.ToString());
+            TimeSpan differenz = jetzt.Subtract(MsgEinblendezeit);
+            if (loglevel > 2) logg("MSG-Differenz: " + differenz.ToString());
         }
     }
 }
