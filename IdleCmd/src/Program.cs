@@ -152,7 +152,6 @@ namespace IdleCmd
             {
                 idle = idle.Substring(0, pospoint);
             }
-            string strComputername = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
             // Each idle run over 60 s adds one counter file, and any shorter idle clears them all.
             // The file count is therefore the number of consecutive idle runs.
             if (SecondsIdle > 60)

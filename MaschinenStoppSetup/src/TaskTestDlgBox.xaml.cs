@@ -31,7 +31,6 @@ namespace MaschinenStoppSetup {
       ImageError2.Visibility = Visibility.Hidden;
       ImageError3.Visibility = Visibility.Hidden;
       ImageError4.Visibility = Visibility.Hidden;
-      string compname = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
       string TempDir = System.Environment.GetEnvironmentVariable("TEMP");
       // The query runs once, synchronously, before the timer starts; its filtered output in
       // %TEMP%\schtasks.txt is what steps 0 and 1 read.
@@ -49,7 +48,6 @@ namespace MaschinenStoppSetup {
     /// summary, after which the timer stops.
     /// </summary>
     private void dispatcherTimer_Tick(object sender, EventArgs e) {
-      string compname = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
       string TempDir = System.Environment.GetEnvironmentVariable("TEMP");
       string s = "";
       if (done == 0) {
