@@ -842,7 +842,7 @@ namespace MaschinenStoppUserGui
 
         private void ShowWakeupException (string WakeupException) {
 
-            string dauer="", anzahl="", buf1="", buf2="", buf3="";
+            string datum="", anzahl="", tag="", monat="", jahr="";
             int handle = 0, handle3 = 0, handle4 = 0;
 
             // Format "dd.mm.yyyy/n": n = 1 means that day only, any other n means n days from that
@@ -852,27 +852,27 @@ namespace MaschinenStoppUserGui
                 handle3 = 0;
                 if (WakeupException.Trim ().Contains ("/")) {
                     handle = WakeupException.IndexOf ("/");
-                    dauer = WakeupException.Substring (0, handle);
+                    datum = WakeupException.Substring (0, handle);
                     anzahl = WakeupException.Substring (handle + 1);
-                    handle3 = dauer.IndexOf (".");
-                    handle4 = dauer.LastIndexOf (".");
+                    handle3 = datum.IndexOf (".");
+                    handle4 = datum.LastIndexOf (".");
                     if (handle3 > -1) {
-                        buf1 = dauer.Substring (0, handle3);
-                        buf2 = dauer.Substring (handle3 + 1, handle4 - handle3 - 1);
-                        buf3 = dauer.Substring (handle4 + 1);
+                        tag = datum.Substring (0, handle3);
+                        monat = datum.Substring (handle3 + 1, handle4 - handle3 - 1);
+                        jahr = datum.Substring (handle4 + 1);
                     }
                 }
                 CheckBoxWakeupException.IsChecked = true;
                 if (anzahl == "1") {
-                    TextBoxNoWakeupTagAm.Text = buf1;
-                    TextBoxNoWakeupMonatAm.Text = buf2;
-                    TextBoxNoWakeupJahrAm.Text = buf3;
+                    TextBoxNoWakeupTagAm.Text = tag;
+                    TextBoxNoWakeupMonatAm.Text = monat;
+                    TextBoxNoWakeupJahrAm.Text = jahr;
                     RadioButtonAufweckenAm.IsChecked = true;
                 }
                 else {
-                    TextBoxNoWakeupTagAb.Text = buf1;
-                    TextBoxNoWakeupMonatAb.Text = buf2;
-                    TextBoxNoWakeupJahrAb.Text = buf3;
+                    TextBoxNoWakeupTagAb.Text = tag;
+                    TextBoxNoWakeupMonatAb.Text = monat;
+                    TextBoxNoWakeupJahrAb.Text = jahr;
                     TextBoxNoWakeupTagAbAnzahl.Text = anzahl;
                     RadioButtonAufweckenAb.IsChecked = true;
                 }
